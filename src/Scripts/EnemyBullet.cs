@@ -1,0 +1,51 @@
+using UnityEngine;
+
+public class EnemyBullet : MonoBehaviour
+{
+    [HideInInspector]
+    public Rigidbody2D rb;
+
+    public float height;
+    public float speed;
+    public int damage;
+
+    public LayerMask layerMask;
+
+    private Vector3 lastPos;
+
+    void Awake()
+    {
+        lastPos = transform.position;
+        rb = GetComponent<Rigidbody2D>();
+    }
+
+    void FixedUpdate()
+    {
+        RaycastHit2D q = Physics2D.Raycast(transform.position, transform.rotation*Vector2.up, 0.5f, layerMask);
+
+        if (q.collider != null) {
+            if ( q.collider.tag == "Player" ) {
+                q.collider.GetComponent<Player2D>().Damage( damage );
+            }
+
+            Destroy( gameObject );
+        } else {
+            q = Physics2D.Linecast( lastPos, transform.position, layerMask );
+
+            if ( q.collider != null ) {
+                if ( q.collider.tag == "Player" ) {
+                    q.collider.GetComponent<Player2D>().Damage( damage );
+                }
+
+                Destroy( gameObject );
+            }
+        }
+
+        Debug.DrawLine(transform.position, transform.position + transform.rotation * Vector2.up * 0.5f );
+    }
+
+    public void Die()
+    {
+        gameObject.GetComponent<Animator>().SetTrigger("Die");
+    }
+}

@@ -14,6 +14,9 @@ public class Player2D : MonoBehaviour
         {
             transform.position = GameManager.control.playerPos;
         }
+
+        // --- keeps the player data of the level's start, for restarting the level ---
+        GameManager.control.SavePlayerData();
     }
 
     public void Damage(int damageAmount)

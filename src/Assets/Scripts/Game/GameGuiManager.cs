@@ -209,7 +209,7 @@ public class GameGuiManager : MonoBehaviour{
 			yield return new WaitForSeconds(smoothing/time);
 		}
 		GameManager.control.loading = false;
-		StartCoroutine(GameManager.control.GoToScene(level, 1));
+		GameManager.control.StartCoroutine(GameManager.control.GoToScene(level, 1));
 	}
 
 	public IEnumerator FadeFrom(float time, float smoothing, Color color){

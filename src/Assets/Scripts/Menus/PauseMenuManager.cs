@@ -78,7 +78,7 @@ namespace Menus
 
         public void GoToScene(string scene)
         {
-            StartCoroutine(GameManager.control.GoToScene(scene, 0));
+            GameManager.control.StartCoroutine(GameManager.control.GoToScene(scene, 0));
         }
     }
 }

@@ -12,7 +12,7 @@ public class SaveLoadTest : GameTest
     public void LoadBringsBackTheSavedLevel()
     {
         NewGame();
-        Find<Player2D>().transform.position = new Vector3(2, 0);
+        Find<Player2D>().transform.position = new Vector3(2, 1);
         game.playerData.keys = 3;
         Enemy enemy = Find<Enemy>();
         enemy.Damage(10);
@@ -22,7 +22,7 @@ public class SaveLoadTest : GameTest
         Program.Input("PauseMenuManager.Save false");
 
         // --- what changes after the save ---
-        Find<Player2D>().transform.position = new Vector3(9, 0);
+        Find<Player2D>().transform.position = new Vector3(9, 1);
         game.playerData.keys = 0;
         enemy.Damage(100);
         Find<Destroyable>().Damage(100);
@@ -32,7 +32,7 @@ public class SaveLoadTest : GameTest
         Engine.Run(1);
         Assert.Equal("LEVEL TUTORIAL", Scene);
         Assert.False(game.loading);
-        Assert.Equal(new Vector3(2, 0), Find<Player2D>().transform.position);
+        Assert.Equal(new Vector3(2, 1), Find<Player2D>().transform.position);
         Assert.Equal(3, game.playerData.keys);
         enemy = Assert.Single(Object.FindObjectsOfType<Enemy>());
         Assert.Equal(40, enemy.health);
@@ -89,13 +89,13 @@ public class SaveLoadTest : GameTest
         NewGame();
         game.playerData.keys = 5;
         game.playerData.health = 40;
-        Find<Player2D>().transform.position = new Vector3(7, 0);
+        Find<Player2D>().transform.position = new Vector3(7, 1);
 
         Program.Input("PauseMenuManager.Reload");
         Engine.Run(1);
         Assert.Equal("LEVEL TUTORIAL", Scene);
         Assert.Equal(0, game.playerData.keys);
         Assert.Equal(100, game.playerData.health);
-        Assert.Equal(new Vector3(0, 0), Find<Player2D>().transform.position);
+        Assert.Equal(new Vector3(0, 1), Find<Player2D>().transform.position);
     }
 }

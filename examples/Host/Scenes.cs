@@ -128,8 +128,8 @@ public static class Scenes
         hills.transform.position = new Vector3(0, 0, 2);
         Add<Parallaxing>(background, p => p.layers = new[] { hills.transform });
 
-        GameObject player = Make("Player", tag: "Player", layer: Player);
-        Circle(player, 1, 1);
+        GameObject player = Make("Player", 0, 1, tag: "Player", layer: Player);
+        Circle(player, 1);
         Add<Rigidbody2D>(player);
         Add<Player2D>(player);
         Add<MousePos>(Make("Crosshair"), m => m.multiplier = 1);

@@ -224,8 +224,6 @@ namespace UnityEngine
 
         public Transform parent => parentTransform;
 
-        public int childCount => children.Count;
-
         public Transform GetChild(int index) => children[index];
 
         public int GetSiblingIndex() => parent == null ? Engine.objects.Where(o => o.transform.parent == null).ToList().IndexOf(gameObject) : parent.children.IndexOf(this);

@@ -17,6 +17,9 @@ public class SaveLoadTest : GameTest
         Enemy enemy = Find<Enemy>();
         enemy.Damage(10);
         Find<Door>().Open(false);
+        Find<BlastDoor>().open = true;
+        Find<Boss>().Damage(100);
+        Find<Throwable>().transform.position = new Vector3(-1, 0);
         Loader(2).position = new Vector3(-6, 1);
         Instantiated().transform.position = new Vector3(5, 0);
         Program.Input("PauseMenuManager.Save false");
@@ -42,6 +45,10 @@ public class SaveLoadTest : GameTest
         Assert.Same(door.sprites[2], door.GetComponent<SpriteRenderer>().sprite);
         Assert.False(door.GetComponent<Collider2D>().enabled);
         Assert.False(door.dark.activeSelf);
+        Assert.True(Find<BlastDoor>().open);
+        Assert.Equal(3, Find<BlastDoor>().GetComponent<SpriteRenderer>().size.y);
+        Assert.Equal(400, Assert.Single(Object.FindObjectsOfType<Boss>()).health);
+        Assert.Equal(new Vector3(-1, 0), Assert.Single(Object.FindObjectsOfType<Throwable>()).transform.position);
         Assert.Equal(new Vector3(-6, 1), Loader(2).position);
         Assert.Equal(new Vector3(5, 0), Instantiated().transform.position);
         Assert.True(Instantiated().loaded);

@@ -102,7 +102,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            Engine.toDestroy.Add(obj is Component c ? c.gameObject : (GameObject)obj);
+            Engine.toDestroy.Add((GameObject)obj); // the scripts destroy game objects only
         }
 
         public static void DontDestroyOnLoad(Object target)

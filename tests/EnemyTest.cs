@@ -30,6 +30,15 @@ public class EnemyTest : GameTest
         Enemy(6).cooldown = 500;
         Engine.Run(2);
         Assert.Equal(90, game.playerData.health);
+
+        // --- a bullet hurts nothing behind it ---
+        EnemyBullet bullet = Object.Instantiate(Find<Enemy>().attacks[0].prefab, new Vector3(100, 3), Quaternion.identity).GetComponent<EnemyBullet>();
+        bullet.damage = 10;
+        bullet.rb.velocity = new Vector2(20, 0);
+        Engine.Run(0.2f);
+        Player.position = new Vector3(101, 3);
+        Engine.Run(0.1f);
+        Assert.Equal(90, game.playerData.health);
     }
 
     [Fact]

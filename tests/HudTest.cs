@@ -106,6 +106,7 @@ public class HudTest : GameTest
         Assert.NotEqual(still, camera.position);
         Engine.Run(0.6f);
         Assert.Equal(0, game.screenShake);
+        Assert.True(Vector3.Distance(still, camera.position) < 0.001f); // and the camera is back where it was
     }
 
     [Fact]

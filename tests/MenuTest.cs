@@ -64,7 +64,7 @@ public class MenuTest : GameTest
         Assert.Equal(0.3f, music);
         Assert.Equal(5, QualitySettings.pixelLightCount);
         Assert.Equal(0.2f, RenderSettings.ambientLight.g);
-        Assert.Same(game.difficulties[0], game.difficulty);
+        Assert.Equal(game.difficulties[0].name, game.difficulty.name);
         PostProcessProfile profile = game.postProcessing.profile;
         Assert.All(profile.settings, effect => Assert.False(effect.enabled.value));
 
@@ -91,6 +91,7 @@ public class MenuTest : GameTest
         Assert.Equal("LEVEL ENDLESS", Scene);
         Assert.True(game.endlessMode);
         Assert.Equal(game.difficulties[2].enemyDamageMultiplier, game.difficulty.enemyDamageMultiplier);
+        Assert.Equal(1.0f, game.difficulties[1].enemyDamageMultiplier); // the chosen preset stays as it is
     }
 
     [Fact]

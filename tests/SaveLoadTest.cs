@@ -23,6 +23,7 @@ public class SaveLoadTest : GameTest
         Loader(2).position = new Vector3(-6, 1);
         Instantiated().transform.position = new Vector3(5, 0);
         Program.Input("PauseMenuManager.Save false");
+        Assert.InRange(game.playerData.time, 0, Time.time); // the play time, counted once
 
         // --- what changes after the save ---
         Find<Player2D>().transform.position = new Vector3(9, 1);

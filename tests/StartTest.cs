@@ -15,7 +15,7 @@ public class StartTest : GameTest
         Assert.Equal("MainMenu", Scene);
         Assert.True(SoundManager.sound.mixer.GetFloat("Master Volume", out float volume));
         Assert.Equal(0.5f, volume);
-        Assert.Same(game.difficulties[2], game.difficulty);
+        Assert.Equal(game.difficulties[2].name, game.difficulty.name);
         Assert.True(Find<MainMenuManager>().mainMenuAnim.GetBool("Skip"));
 
         // --- a track plays, and another when it ends ---

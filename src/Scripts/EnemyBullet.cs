@@ -42,6 +42,8 @@ public class EnemyBullet : MonoBehaviour
         }
 
         Debug.DrawLine(transform.position, transform.position + transform.rotation * Vector2.up * 0.5f );
+
+        lastPos = transform.position;
     }
 
     public void Die()

@@ -28,6 +28,6 @@ public class Noise : MonoBehaviour
         transform.position += theShake;
         transform.rotation *= Quaternion.Euler(shake.x * rotationShakeAmount.x, shake.y * rotationShakeAmount.y, shake.z * rotationShakeAmount.z);
 
-        lastShake = shake;
+        lastShake += shake;
     }
 }

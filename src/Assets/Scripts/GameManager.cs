@@ -235,6 +235,7 @@ public class GameManager : MonoBehaviour
     public Vector3 playerPos; // the player position when the level loads
     public bool talkingToNpc; // whether the player is talking to an npc or not
     public bool endlessMode; // whether the player is currently in endless mode or not
+    private float timeCounted; // the time up to which the play time has been added to the player data
 
     [Header("Prefabs")]
     public GameObject[] itemPrefabs; // all item prefabs
@@ -525,7 +526,8 @@ public class GameManager : MonoBehaviour
 
         // player
         playerData.scene = SceneManager.GetActiveScene().name;
-        playerData.time += Time.time;
+        playerData.time += Time.time - timeCounted;
+        timeCounted = Time.time;
         playerData.playerX = player.transform.position.x;
         playerData.playerY = player.transform.position.y;
         playerData.playerZ = player.transform.position.z;
@@ -614,7 +616,8 @@ public class GameManager : MonoBehaviour
         if (updateData)
         {
             playerData.scene = SceneManager.GetActiveScene().name;
-            playerData.time += Time.time;
+            playerData.time += Time.time - timeCounted;
+            timeCounted = Time.time;
             playerData.playerX = player.transform.position.x;
             playerData.playerY = player.transform.position.y;
             playerData.playerZ = player.transform.position.z;
@@ -816,8 +819,8 @@ public class GameManager : MonoBehaviour
 
         Debug.Log("Set ambient brightness to " + settings.ambientBrightness);
 
-        // sets the difficulty
-        difficulty = difficulties[settings.difficulty];
+        // sets the difficulty to a copy of the chosen preset: dynamic difficulty changes the copy, and a level load keeps it
+        if (difficulty.name != difficulties[settings.difficulty].name) difficulty = JsonUtility.FromJson<Difficulty>(JsonUtility.ToJson(difficulties[settings.difficulty]));
         // sets the difficulty ↑
 
         // --- post processing ---

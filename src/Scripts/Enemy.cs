@@ -264,28 +264,28 @@ public class Enemy : MonoBehaviour {
                 yield return new WaitForSeconds(attack.speed);
             }
 
-            RaycastHit2D q = Physics2D.Raycast(transform.position, Vector2.down, 0.1f, layerMask);
-            Vector2 normal = q.normal;
+            RaycastHit2D floor = Physics2D.Raycast(transform.position, Vector2.down, 0.1f, layerMask);
+            Vector2 normal = floor.normal;
 
             Instantiate(attack.prefab, transform.position , Quaternion.Euler(normal));
 
             //Raycast out to both sides to see if they hit any players
             RaycastHit2D[] r = Physics2D.RaycastAll(transform.position + (Vector3) (normal * 0.1f), Vector3.ProjectOnPlane(Vector2.right, normal), 3f, layerMask);
             Debug.DrawRay(transform.position + (Vector3)(normal*0.1f) + Vector3.left*3f, Vector3.ProjectOnPlane(Vector2.right, normal) * 6, Color.green , 3);
-            foreach ( RaycastHit2D box in r ) {
-                if (box.collider.tag == "Player")
+            foreach ( RaycastHit2D hit in r ) {
+                if (hit.collider.tag == "Player")
                 {
-                    Debug.Log("Hit " + box.collider.name);
-                    box.collider.GetComponent<Player2D>().Damage(attack.damage * damage);
+                    Debug.Log("Hit " + hit.collider.name);
+                    hit.collider.GetComponent<Player2D>().Damage(attack.damage * damage);
                 }
             }
             r = Physics2D.RaycastAll(transform.position + (Vector3)(normal * 0.1f), Vector3.ProjectOnPlane(Vector2.left, normal), 3f, layerMask);
-            foreach (RaycastHit2D box in r)
+            foreach (RaycastHit2D hit in r)
             {
-                if (box.collider.tag == "Player")
+                if (hit.collider.tag == "Player")
                 {
-                    Debug.Log("Hit " + box.collider.name);
-                    box.collider.GetComponent<Player2D>().Damage(attack.damage * damage);
+                    Debug.Log("Hit " + hit.collider.name);
+                    hit.collider.GetComponent<Player2D>().Damage(attack.damage * damage);
                 }
             }
         }
@@ -345,10 +345,10 @@ public class Enemy : MonoBehaviour {
 
     private bool CanSeePlayer()
     {
-        Vector3 angle = GameManager.control.player.transform.position + new Vector3(0,0.8f) - (transform.position + raycastOffset);
-        if ( Vector3.Angle( angle , direction ) <= FOV * 0.5f ) {
+        Vector3 toPlayer = GameManager.control.player.transform.position + new Vector3(0,0.8f) - (transform.position + raycastOffset);
+        if ( Vector3.Angle( toPlayer , direction ) <= FOV * 0.5f ) {
             //do a raycast to see if the player is in line of sight
-            RaycastHit2D hit = Physics2D.Raycast( transform.position + raycastOffset, angle, detectionRange, coverMask );
+            RaycastHit2D hit = Physics2D.Raycast( transform.position + raycastOffset, toPlayer, detectionRange, coverMask );
             if (hit.collider != null)
             {
                 Debug.DrawLine( transform.position + raycastOffset, hit.point, Color.green );
@@ -363,7 +363,7 @@ public class Enemy : MonoBehaviour {
                     return true;
                 }
             } else {
-                Debug.DrawRay( transform.position + raycastOffset, angle, Color.red );
+                Debug.DrawRay( transform.position + raycastOffset, toPlayer, Color.red );
             }
         }
 

@@ -21,20 +21,20 @@ public class EnemyBullet : MonoBehaviour
 
     void FixedUpdate()
     {
-        RaycastHit2D q = Physics2D.Raycast(transform.position, transform.rotation*Vector2.up, 0.5f, layerMask);
+        RaycastHit2D hit = Physics2D.Raycast(transform.position, transform.rotation*Vector2.up, 0.5f, layerMask);
 
-        if (q.collider != null) {
-            if ( q.collider.tag == "Player" ) {
-                q.collider.GetComponent<Player2D>().Damage( damage );
+        if (hit.collider != null) {
+            if ( hit.collider.tag == "Player" ) {
+                hit.collider.GetComponent<Player2D>().Damage( damage );
             }
 
             Destroy( gameObject );
         } else {
-            q = Physics2D.Linecast( lastPos, transform.position, layerMask );
+            hit = Physics2D.Linecast( lastPos, transform.position, layerMask );
 
-            if ( q.collider != null ) {
-                if ( q.collider.tag == "Player" ) {
-                    q.collider.GetComponent<Player2D>().Damage( damage );
+            if ( hit.collider != null ) {
+                if ( hit.collider.tag == "Player" ) {
+                    hit.collider.GetComponent<Player2D>().Damage( damage );
                 }
 
                 Destroy( gameObject );

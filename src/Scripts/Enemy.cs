@@ -331,8 +331,8 @@ public class Enemy : MonoBehaviour {
             c.enabled = false;
         }
 
-        Debug.Log(( (float)id / (float)(GameManager.control.enemyPrefabs.Length-1) )/2f);
-        if ( GameManager.control.endlessMode && GameManager.Chance( ((float)id / (float)( GameManager.control.enemyPrefabs.Length - 1 ) )/2f ) )
+        Debug.Log(( (float)id / (GameManager.control.enemyPrefabs.Length-1) )/2f);
+        if ( GameManager.control.endlessMode && GameManager.Chance( ((float)id / ( GameManager.control.enemyPrefabs.Length - 1 ) )/2f ) )
         {
             Instantiate( GameManager.control.endlessModeItemPrefabs[ Random.Range( 0, GameManager.control.endlessModeItemPrefabs.Length - 1 ) ], transform.position, Quaternion.identity );
             Debug.Log("Enemy dropped something");

@@ -170,7 +170,7 @@ public class GameGuiManager : MonoBehaviour{
 		GetComponent<Menus.MenuManager>().ChangeMenu(1);
 
 		Debug.Log("Opened Note");
-		Time.timeScale = 0.000000f;
+		Time.timeScale = 0f;
 		Time.timeScale = 1;
 		Cursor.lockState = CursorLockMode.None;
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 9, 10 and 11: the player hurt and killed, enemies, explosions.
+// The player hurt and killed, enemies, explosions.
 public class EnemyTest : GameTest
 {
     static Transform Player => Find<Player2D>().transform;

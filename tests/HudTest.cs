@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12 and 13: the HUD and the effects.
+// The HUD and the effects.
 public class HudTest : GameTest
 {
     GameGuiManager gui;

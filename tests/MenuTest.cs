@@ -4,7 +4,7 @@ using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 2, 3, 7 and 8: new game, the pause menu, settings, level change.
+// New game, the pause menu, settings, level change.
 public class MenuTest : GameTest
 {
     [Fact]
